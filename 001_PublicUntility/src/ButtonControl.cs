@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace Evretix.Controls
+{
+	public class ButtonControl : Control
+	{
+	}
+}
