@@ -1,10 +1,18 @@
 # Builds the two parts, the example and the tests with the dotnet SDK and runs them under Mono.
+# The stand-ins for RecLib.dll, kernel32 and shell32 (stubs/) are built with gcc into stubs/bin,
+# where Mono finds them through LD_LIBRARY_PATH.
+STUBS = stubs/bin/libRecLib.so stubs/bin/libkernel32.so stubs/bin/libshell32.so
+export LD_LIBRARY_PATH := $(CURDIR)/stubs/bin:$(LD_LIBRARY_PATH)
 
-test:
+stubs/bin/lib%.so: stubs/%.c
+	mkdir -p stubs/bin
+	gcc -shared -fPIC -O2 -o $@ $<
+
+test: $(STUBS)
 	dotnet build tests
 	cd tests/bin/Debug/net48 && mono xunit.console.exe Tests.dll -parallel none
 
-run:
+run: $(STUBS)
 	dotnet build 002_EvretixClientpdftoflash
 	mono 002_EvretixClientpdftoflash/bin/Debug/net48/Evretix.Client.pdftoflash.exe
 
