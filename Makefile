@@ -1,4 +1,4 @@
-# Builds the two parts, the example and the tests with the dotnet SDK and runs them under Mono.
+# Builds the two parts, the library's example and the tests with the dotnet SDK and runs them under Mono.
 # The stand-ins for RecLib.dll, kernel32 and shell32 (stubs/) are built with gcc into stubs/bin,
 # where Mono finds them through LD_LIBRARY_PATH.
 STUBS = stubs/bin/libRecLib.so stubs/bin/libkernel32.so stubs/bin/libshell32.so
@@ -16,4 +16,8 @@ run: $(STUBS)
 	dotnet build 002_EvretixClientpdftoflash
 	mono 002_EvretixClientpdftoflash/bin/Debug/net48/Evretix.Client.pdftoflash.exe
 
-.PHONY: test run
+example: $(STUBS)
+	dotnet build 001_PublicUntility/example
+	mono 001_PublicUntility/example/bin/Debug/net48/Example.exe $(ARGS)
+
+.PHONY: test run example

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Evretix.Controls;
 using PublicUntility;
@@ -58,5 +59,51 @@ public class FunTests
 		Assert.Equal("标题", title.Text);
 		Assert.Equal("other", other.Text);
 		Assert.Equal("ok", ok.Text);
+	}
+
+	[Fact]
+	public void SetRangFrmSkinsAFormAfterItsCaption()
+	{
+		Fun fun = new Fun();
+		Form form = new Form { Text = "Skin", Size = new Size(300, 300) };
+		fun.SetRangFrm(form);
+		Assert.Equal(new Size(240, 160), form.Size);
+		Assert.NotNull(form.Region);
+		using (Bitmap canvas = new Bitmap(240, 160))
+		using (Graphics g = Graphics.FromImage(canvas))
+		{
+			typeof(Control).GetMethod("OnPaint", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { new PaintEventArgs(g, new Rectangle(0, 0, 240, 160)) });
+			Assert.Equal(Color.FromArgb(200, 30, 40).ToArgb(), canvas.GetPixel(10, 10).ToArgb());
+		}
+		foreach (string caption in new string[] { "NoSkin", "Big" })
+		{
+			Form plain = new Form { Text = caption, Size = new Size(300, 300) };
+			fun.SetRangFrm(plain);
+			Assert.Equal(new Size(300, 300), plain.Size);
+			Assert.Null(plain.Region);
+		}
+	}
+
+	[Fact]
+	public void ChangLangSetsTheFormsOwnLabels()
+	{
+		string folder = Path.Combine(Application.StartupPath, "Lang");
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, "en_us.lan"), "LangFrm.lblTitle.Caption=Title\nLangFrm.lblInner.Caption=Inner\n");
+		File.WriteAllText(Path.Combine(folder, "zh_cn.lan"), "LangFrm.lblTitle.Caption=标题\n");
+		Form form = new Form { Name = "LangFrm" };
+		Label title = new Label { Name = "lblTitle" };
+		Label none = new Label { Name = "lblNone", Text = "none" };
+		Label inner = new Label { Name = "lblInner", Text = "inner" };
+		Panel panel = new Panel();
+		panel.Controls.Add(inner);
+		form.Controls.AddRange(new Control[] { title, none, panel });
+		Fun fun = new Fun();
+		fun.ChangLang(form, "");
+		Assert.Equal("Title", title.Text);
+		Assert.Equal("none", none.Text);
+		Assert.Equal("inner", inner.Text);
+		fun.ChangLang(form, "zh_cn");
+		Assert.Equal("标题", title.Text);
 	}
 }

@@ -493,7 +493,7 @@ namespace PublicUntility
 		/// <summary>
 		/// Builds both paths from the startup folder and reads them only when both exist; otherwise
 		/// all outputs stay zero or null. For example, the caption "Main" gives
-		/// skins\default\Main.xml and skins\default\Main.png. The size comes from the FrmWidth and
+		/// skins/default/Main.xml and skins/default/Main.png. The size comes from the FrmWidth and
 		/// FrmHeight attributes of the first /Skin/Item element, and the image is the PNG cropped
 		/// from its top-left corner to that size.
 		/// </summary>
@@ -502,8 +502,8 @@ namespace PublicUntility
 			FrmWidth = 0;
 			FrmHeight = 0;
 			TempBmp = null;
-			string XmlFile = Application.StartupPath + "\\skins\\default\\" + CurrFrmName + ".xml";
-			string ImageFile = Application.StartupPath + "\\skins\\default\\" + CurrFrmName + ".png";
+			string XmlFile = Path.Combine(Application.StartupPath, "skins", "default", CurrFrmName + ".xml");
+			string ImageFile = Path.Combine(Application.StartupPath, "skins", "default", CurrFrmName + ".png");
 			if (File.Exists(XmlFile) && File.Exists(ImageFile))
 			{
 				XmlDocument doc = new XmlDocument();
@@ -572,7 +572,7 @@ namespace PublicUntility
 				LanguageNameStr = "en_us";
 			}
 			StringList LanguageFile = new StringList();
-			LanguageFile.LoadFromFile(Application.StartupPath + "\\Lang\\" + LanguageNameStr + ".lan");
+			LanguageFile.LoadFromFile(Path.Combine(Application.StartupPath, "Lang", LanguageNameStr + ".lan"));
 			for (int i = 0; i < SelFrm.Controls.Count; i++)
 			{
 				if (SelFrm.Controls[i] != null)
