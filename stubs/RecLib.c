@@ -42,7 +42,13 @@ static int add_bytes(const char *p, const struct stat *st, int flag, struct FTW 
 	return 0;
 }
 
-static unsigned long long tree_size(const char *p) { tree_bytes = 0; nftw(p, add_bytes, 16, FTW_PHYS); return tree_bytes; }
+/* Capacity less the bytes of the files under dir, never below 0. */
+static unsigned long long remaining(const char *dir)
+{
+	tree_bytes = 0;
+	nftw(dir, add_bytes, 16, FTW_PHYS);
+	return tree_bytes < capacity() ? capacity() - tree_bytes : 0;
+}
 
 static int remove_one(const char *p, const struct stat *st, int flag, struct FTW *f) { return f->level > 0 ? remove(p) : 0; }
 
@@ -143,7 +149,7 @@ int Rec_IsDeviceReady(void) { return disc() && access(disc(), F_OK) == 0 ? 1 : -
 static int write_files(Entry *files, int n, int test, int multi, int to_image)
 {
 	const char *dir = to_image && *image ? image : disc();
-	unsigned long long need = 0, used;
+	unsigned long long need = 0;
 	int i;
 	if (Rec_IsDeviceReady() != 1) return -15;
 	mkdir(dir, 0777);
@@ -153,8 +159,7 @@ static int write_files(Entry *files, int n, int test, int multi, int to_image)
 		if (size < 0) return -109;
 		need += size;
 	}
-	used = tree_size(dir);
-	if (need > (used < capacity() ? capacity() - used : 0)) return -124;
+	if (need > remaining(dir)) return -124;
 	free(written);
 	written = calloc(n + 1, sizeof(Entry));
 	nwritten = 0;
@@ -221,7 +226,6 @@ int Rec_GetDiscInfoEx(int *IsDiscBlank, int *IsDiscWriteable, int *DiscType, uns
 {
 	DIR *d = disc() ? opendir(disc()) : NULL;
 	struct dirent *e;
-	unsigned long long used;
 	if (!d) return 0;
 	*IsDiscBlank = 1;
 	while ((e = readdir(d)))
@@ -229,8 +233,7 @@ int Rec_GetDiscInfoEx(int *IsDiscBlank, int *IsDiscWriteable, int *DiscType, uns
 	closedir(d);
 	*IsDiscWriteable = !closed(disc());
 	*DiscType = 1;
-	used = tree_size(disc());
-	*Remain = used < capacity() ? capacity() - used : 0;
+	*Remain = remaining(disc());
 	return 1;
 }
 int Rec_GetDiscInfo(int *IsDiscBlank, int *IsDiscWriteable, int *DiscType) { unsigned long long r; return Rec_GetDiscInfoEx(IsDiscBlank, IsDiscWriteable, DiscType, &r); }
