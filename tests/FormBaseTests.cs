@@ -37,7 +37,11 @@ public class FormBaseTests
         using (FormBase form = new FormBase())
         {
             form.Show();
-            // Mono's X11 driver sends no WM_SIZE, so the message goes to WndProc as Windows sends it.
+            // Mono's X11 driver sends no WM_SIZE, so the messages go to WndProc as Windows sends them.
+            // SIZE_RESTORED alone, as on first show or an edge drag, leaves the form opaque.
+            Call(form, typeof(Form), "WndProc", Message.Create(form.Handle, 0x0005, IntPtr.Zero, IntPtr.Zero));
+            Assert.Equal(1, form.Opacity);
+            Call(form, typeof(Form), "WndProc", Message.Create(form.Handle, 0x0005, (IntPtr)1, IntPtr.Zero));
             Call(form, typeof(Form), "WndProc", Message.Create(form.Handle, 0x0005, IntPtr.Zero, IntPtr.Zero));
             Assert.Equal(0, form.Opacity);
             DateTime end = DateTime.Now.AddSeconds(5);

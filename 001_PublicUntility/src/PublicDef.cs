@@ -515,7 +515,12 @@ namespace PublicUntility
 				// KiCut shrinks the crop when the PNG is smaller than the requested size. The
 				// bitmap can then be smaller than FrmWidth by FrmHeight, while the form still
 				// takes the size from the XML.
-				TempBmp = new Bitmap(KiCut(new Bitmap(ImageFile), 0, 0, FrmWidth, FrmHeight));
+				// Both bitmaps are disposed so the PNG is not left locked; a null cut leaves TempBmp null.
+				using (Bitmap Source = new Bitmap(ImageFile))
+				using (Bitmap Cut = KiCut(Source, 0, 0, FrmWidth, FrmHeight))
+				{
+					TempBmp = Cut == null ? null : new Bitmap(Cut);
+				}
 			}
 		}
 

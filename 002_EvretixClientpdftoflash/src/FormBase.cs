@@ -75,6 +75,8 @@ namespace Evretix.Client.pdftoflash
             }
         }
 
+        int lastSizeType = 0;            // wParam of the last WM_SIZE
+
         protected override void DefWndProc(ref Message m)
         {
             switch (m.Msg)
@@ -83,9 +85,10 @@ namespace Evretix.Client.pdftoflash
                     {
                         IntPtr wParam = m.WParam;
                         int wp = wParam.ToInt32();
-                        // A wParam of 0 is SIZE_RESTORED, so the fade runs only on restore, not on
+                        // A wParam of 0 is SIZE_RESTORED, which also comes on first show and on
+                        // every edge drag, so the fade runs only when the last size message was a
                         // minimize or maximize.
-                        if (wp == 0)
+                        if (wp == 0 && lastSizeType != 0)
                         {
                             double OpacityNum = 0;
                             Form frm = null;
@@ -100,6 +103,7 @@ namespace Evretix.Client.pdftoflash
                             frm.Opacity = OpacityNum;
                             timer_start.Enabled = true;
                         }
+                        lastSizeType = wp;
                     }
                     break;
             }
