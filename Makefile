@@ -13,11 +13,11 @@ test: $(STUBS)
 	cd tests/bin/Debug/net48 && mono xunit.console.exe Tests.dll -parallel none
 
 run: $(STUBS)
-	dotnet build 002_EvretixClientpdftoflash
-	mono 002_EvretixClientpdftoflash/bin/Debug/net48/Evretix.Client.pdftoflash.exe
+	dotnet build Evretix.Client.pdftoflash
+	mono Evretix.Client.pdftoflash/bin/Debug/net48/Evretix.Client.pdftoflash.exe
 
 example: $(STUBS)
-	dotnet build 001_PublicUntility/example
-	mono 001_PublicUntility/example/bin/Debug/net48/Example.exe $(ARGS)
+	dotnet build PublicUntility/example
+	mono PublicUntility/example/bin/Debug/net48/Example.exe $(ARGS)
 
 .PHONY: test run example
