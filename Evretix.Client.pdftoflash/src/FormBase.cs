@@ -83,8 +83,7 @@ namespace Evretix.Client.pdftoflash
             {
                 case WM_SIZE:
                     {
-                        IntPtr wParam = m.WParam;
-                        int wp = wParam.ToInt32();
+                        int wp = m.WParam.ToInt32();
                         // A wParam of 0 is SIZE_RESTORED, which also comes on first show and on
                         // every edge drag, so the fade runs only when the last size message was a
                         // minimize or maximize.

@@ -473,9 +473,8 @@ namespace PublicUntility
 			points.Add(new Point(1, bottomFace - 6));
 			points.Add(new Point(1, bottomFace - 8));
 			points.Add(new Point(0, bottomFace - 8));
-			Point[] ptsArray = points.ToArray();
 			GraphicsPath path = new GraphicsPath();
-			path.AddPolygon(ptsArray);
+			path.AddPolygon(points.ToArray());
 			// The region limits both drawing and mouse hit-testing to the polygon, so the stepped
 			// corner pixels are cut away from the window.
 			sender.Region = new Region(path);
@@ -508,8 +507,7 @@ namespace PublicUntility
 			{
 				XmlDocument doc = new XmlDocument();
 				doc.Load(XmlFile);
-				XmlNode node = doc.SelectSingleNode("/Skin/Item");
-				XmlElement e = (XmlElement)node;
+				XmlElement e = (XmlElement)doc.SelectSingleNode("/Skin/Item");
 				FrmWidth = Convert.ToInt32(e.GetAttribute("FrmWidth"));
 				FrmHeight = Convert.ToInt32(e.GetAttribute("FrmHeight"));
 				// KiCut shrinks the crop when the PNG is smaller than the requested size. The
@@ -600,8 +598,7 @@ namespace PublicUntility
 				string propName = FormControlPrefix + "Caption";
 				if (langList.IndexOf(propName) >= 0)
 				{
-					Label ObjectT = (Label)control;
-					ObjectT.Text = langList.GetValue(propName);
+					((Label)control).Text = langList.GetValue(propName);
 				}
 			}
 		}
@@ -617,77 +614,41 @@ namespace PublicUntility
 			switch (SenderType)
 			{
 			case "Button":
-			{
-				Button ObjectT;
-				ControlName = (ObjectT = (Button)sender).Name;
+				ControlName = ((Button)sender).Name;
 				break;
-			}
 			case "Label":
-			{
-				Label ObjectT;
-				ControlName = (ObjectT = (Label)sender).Name;
+				ControlName = ((Label)sender).Name;
 				break;
-			}
 			case "TextBox":
-			{
-				TextBox ObjectT;
-				ControlName = (ObjectT = (TextBox)sender).Name;
+				ControlName = ((TextBox)sender).Name;
 				break;
-			}
 			case "PictureBox":
-			{
-				PictureBox ObjectT;
-				ControlName = (ObjectT = (PictureBox)sender).Name;
+				ControlName = ((PictureBox)sender).Name;
 				break;
-			}
 			case "ComboBox":
-			{
-				ComboBox ObjectT;
-				ControlName = (ObjectT = (ComboBox)sender).Name;
+				ControlName = ((ComboBox)sender).Name;
 				break;
-			}
 			case "GroupBox":
-			{
-				GroupBox ObjectT;
-				ControlName = (ObjectT = (GroupBox)sender).Name;
+				ControlName = ((GroupBox)sender).Name;
 				break;
-			}
 			case "Panel":
-			{
-				Panel ObjectT;
-				ControlName = (ObjectT = (Panel)sender).Name;
+				ControlName = ((Panel)sender).Name;
 				break;
-			}
 			case "CheckBox":
-			{
-				CheckBox ObjectT;
-				ControlName = (ObjectT = (CheckBox)sender).Name;
+				ControlName = ((CheckBox)sender).Name;
 				break;
-			}
 			case "RadioButton":
-			{
-				RadioButton ObjectT;
-				ControlName = (ObjectT = (RadioButton)sender).Name;
+				ControlName = ((RadioButton)sender).Name;
 				break;
-			}
 			case "TrackBar":
-			{
-				TrackBar ObjectT;
-				ControlName = (ObjectT = (TrackBar)sender).Name;
+				ControlName = ((TrackBar)sender).Name;
 				break;
-			}
 			case "LinkLabel":
-			{
-				LinkLabel ObjectT;
-				ControlName = (ObjectT = (LinkLabel)sender).Name;
+				ControlName = ((LinkLabel)sender).Name;
 				break;
-			}
 			case "ButtonControl":
-			{
-				ButtonControl ObjectT;
-				ControlName = (ObjectT = (ButtonControl)sender).Name;
+				ControlName = ((ButtonControl)sender).Name;
 				break;
-			}
 			default:
 				ControlName = string.Empty;
 				break;
