@@ -57,12 +57,12 @@ namespace Evretix.Client.pdftoflash
         }
         public static void SetDoubleBuffered(Control control, bool isDoubleBuffer)
         {
-            Type dgvtype = control.GetType();
+            Type controlType = control.GetType();
 
             // DoubleBuffered is protected on Control, so it is reached by reflection with
             // NonPublic instance binding; because Control declares it, the lookup finds it for any
             // control type.
-            PropertyInfo pi = dgvtype.GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic);
+            PropertyInfo pi = controlType.GetProperty("DoubleBuffered", BindingFlags.Instance | BindingFlags.NonPublic);
 
             pi.SetValue(control, isDoubleBuffer, null);
         }

@@ -234,7 +234,7 @@ namespace PublicUntility
 			bool IsDiscBlank = false;
 			bool IsDiscWriteable = false;
 			int DiscType = 0;
-			ulong DiscRemainCapability = 0uL;
+			ulong DiscRemainCapability = 0;
 			if (Rec_GetDiscInfoEx(ref IsDiscBlank, ref IsDiscWriteable, ref DiscType, ref DiscRemainCapability) != 1)
 			{
 				MessageBox.Show("Get disc information failed, please retry!", "Information", MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -372,10 +372,6 @@ namespace PublicUntility
 		/// loaded last.
 		/// </summary>
 		public Bitmap TempBmp;
-
-		public Fun()
-		{
-		}
 
 		/// <summary>
 		/// Loads the skin named after the form's Text, not its Name. It leaves the form unchanged
